@@ -34,6 +34,7 @@ namespace UFIDA.U8.ECE.UTU.Client.UTUAPI
             Process process = new Process();
             process.StartInfo = processStartInfo;
             process.Start();
+            process.Dispose();
         }
 
         public void LoginByXML(string loginInfo)
@@ -67,6 +68,7 @@ namespace UFIDA.U8.ECE.UTU.Client.UTUAPI
             Process process = new Process();
             process.StartInfo = processStartInfo;
             process.Start();
+            process.Dispose();
         }
 
         public void ShowVoucherChatRoom(string systemID, string loginInfo, string toUsers, IVoucherInfo voucherInfo)
@@ -264,7 +266,7 @@ namespace UFIDA.U8.ECE.UTU.Client.UTUAPI
                 return string.Empty;
             }
 
-            return u8Token.Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<","&lt;");
+            return u8Token.Replace("&", "&amp;").Replace("\"", "&quot;").Replace(">", "&gt;").Replace("<","&lt;");
         }
 
         #endregion
