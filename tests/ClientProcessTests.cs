@@ -17,7 +17,7 @@ namespace UFIDA.U8.ECE.UTU.Tests
     /// 宿主调用 UTUClientMain，UTU 客户端的替身收到什么（同一时间只能有一个替身进程）
     /// </summary>
     [Collection("UTU client")]
-    public class ClientJobTests : IDisposable
+    public class ClientProcessTests : IDisposable
     {
         const string Discussion = "UTU替身打开单据讨论：系统=999 单号=PO001 名称=采购订单 用户={0}@999,u2@999,u3@999 角色=u2@999=审批人";
         const string ToUsers = "<ToUsers><User Description='审批人'>u2</User><User>U2</User><User>u3</User></ToUsers>";
